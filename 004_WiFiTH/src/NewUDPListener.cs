@@ -439,7 +439,8 @@ namespace WiFi_TH
 
                     byte[] byTrue = { 0 };
                     byte[] byOut = { 0 };
-                    serverSocket.IOControl(unchecked((int)0x9800000C), byTrue, byOut);
+                    if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                        serverSocket.IOControl(unchecked((int)0x9800000C), byTrue, byOut);
                     serverSocket.Bind(ipeServer);
                     epSender = (EndPoint)ipeSender;
                     serverSocket.BeginReceiveFrom(this.receivedBytes, 0, this.receivedBytes.Length, SocketFlags.None, ref epSender, new AsyncCallback(this.OnReceive), epSender);
@@ -3214,7 +3215,8 @@ namespace WiFi_TH
 
                         byte[] byTrue = { 0 };
                         byte[] byOut = { 0 };
-                        serverSocket.IOControl(unchecked((int)0x9800000C), byTrue, byOut);
+                        if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                            serverSocket.IOControl(unchecked((int)0x9800000C), byTrue, byOut);
                         serverSocket.Bind(ipeServer);
                         epSender = (EndPoint)ipeSender;
                         serverSocket.BeginReceiveFrom(this.receivedBytes, 0, this.receivedBytes.Length, SocketFlags.None, ref epSender, new AsyncCallback(this.OnReceive), epSender);

@@ -1,0 +1,11 @@
+CREATE TABLE sensors (sensorid INTEGER PRIMARY KEY AUTOINCREMENT, sensorno INTEGER, so INTEGER, macaddress TEXT COLLATE NOCASE, sensorname TEXT, sensortype TEXT, firmwareversion TEXT, ssid TEXT, ipaddress TEXT, dateadded DATETIME, tempunit INTEGER, sampleperiod INTEGER, oldsampleperiod INTEGER, nosamples INTEGER, tempmaxalarm INTEGER, tempminalarm INTEGER, humidmaxalarm INTEGER, humidminalarm INTEGER, tempalarmhold INTEGER, humidalarmhold INTEGER, tempmax DOUBLE, tempmin DOUBLE, humidmax REAL, humidmin REAL, probetype INTEGER, alarmdelay INTEGER, audit INTEGER, updated INTEGER DEFAULT 0, resetalarm INTEGER DEFAULT 0, insync INTEGER DEFAULT 0, alarmon BIT DEFAULT 0, noprobe BIT DEFAULT 0, battery INTEGER, rssi INTEGER, errorcode INTEGER DEFAULT 0, temperature REAL, humidity REAL, maxreaddate DATETIME, maxrecdate DATETIME, maxsamplestart INTEGER);
+CREATE TABLE sensorsup (sensorid INTEGER, macaddress TEXT COLLATE NOCASE, sensorname TEXT, tempunit INTEGER, sampleperiod INTEGER, nosamples INTEGER, tempmaxalarm INTEGER, tempmax DOUBLE, tempminalarm INTEGER, tempmin DOUBLE, humidmaxalarm INTEGER, humidmax REAL, humidminalarm INTEGER, humidmin REAL, tempalarmhold INTEGER, humidalarmhold INTEGER, probetype INTEGER, alarmdelay INTEGER, audit INTEGER);
+CREATE TABLE oldsensors (sensorid INTEGER, sensorname TEXT, tempunit INTEGER);
+CREATE TABLE testdec (testnum DOUBLE);
+INSERT INTO testdec (testnum) VALUES (1.5);
+CREATE TABLE closing (closeid INTEGER, request_close INTEGER, safe_to_close INTEGER);
+CREATE TABLE config (name TEXT, setting TEXT);
+INSERT INTO config (name, setting) VALUES ('softwarename', 'WiFi Sensors');
+INSERT INTO config (name, setting) VALUES ('sensorname', 'instrument');
+INSERT INTO config (name, setting) VALUES ('hiddensections', '');
+INSERT INTO config (name, setting) VALUES ('sensorview', 'normal');
