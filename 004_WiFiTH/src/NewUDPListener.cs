@@ -2895,7 +2895,7 @@ namespace WiFi_TH
             return true;
         }
 
-        public void lookupips()
+        public static void lookupips()
         {
             try
             {

@@ -1146,7 +1146,7 @@ namespace WiFi_TH
                                 globalclass.humidminalarm = Convert.ToInt32(newtempmax[10].Trim());
                             }
                             globalclass.tempunit = Convert.ToInt32(newtempmax[11].Trim());
-                            globalclass.tempalarmhold = Convert.ToInt32(newtempmax[11].Trim());
+                            globalclass.tempalarmhold = Convert.ToInt32(newtempmax[12].Trim());
                             globalclass.humidalarmhold = Convert.ToInt32(newtempmax[12].Trim());
                         }
                         catch
@@ -2410,6 +2410,7 @@ namespace WiFi_TH
                                 }
                             }
                         }
+                        checkit = 0;
                         continue;
                     }
                     return false;

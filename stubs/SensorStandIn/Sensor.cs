@@ -135,7 +135,7 @@ namespace SensorStandIn
 
         // ---------------------------------------------------------------- serial half
 
-        /// <summary>Replies given here answer their command instead of the normal reply.</summary>
+        /// <summary>A reply given here answers the next use of its command, once.</summary>
         public Dictionary<string, string> Overrides = new Dictionary<string, string>();
         public string Firmware = "FV1.20";
         public string Settings = "Sensor1,60,1,30.0,10.0,80.0,20.0,0,0,0,0,1,0";
@@ -155,6 +155,7 @@ namespace SensorStandIn
             string over;
             if (Overrides.TryGetValue(cmd, out over))
             {
+                Overrides.Remove(cmd);
                 return over;
             }
             switch (cmd)
@@ -191,7 +192,7 @@ namespace SensorStandIn
         /// </summary>
         public void RunSerial(string device)
         {
-            using (FileStream fs = new FileStream(device, FileMode.Open, FileAccess.ReadWrite))
+            using (FileStream fs = new FileStream(device, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1))
             {
                 byte[] buffer = new byte[1024];
                 StringBuilder pending = new StringBuilder();
