@@ -1107,6 +1107,7 @@ namespace Chart2DControl.Models
         {
           d.SeriesName = "DataSeries" + index.ToString();
         }
+        index++;
 
         d.AddLinePattern();
         // Deleting before adding means a redraw puts the series' visual on the surface once
@@ -1220,7 +1221,7 @@ namespace Chart2DControl.Models
         {
           // Disposing the context closes it and commits what was drawn, also when drawing throws
           // part way.
-          if (dc != null) dc.Dispose();
+          if (dc != null) ((IDisposable)dc).Dispose();
         }
       }
 

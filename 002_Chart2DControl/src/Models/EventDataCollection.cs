@@ -118,7 +118,7 @@ namespace Chart2DControl.Models
             // For count traces StartTime moves back one whole sample period, and (int) truncates,
             // so a frequency of 2.5 moves it by 2 s. Each call moves it again, so this must run
             // once per data set.
-            if (LogEventType == LogEventType.EventCount)
+            if (LogEventType == LogEventType.Count)
             {
                 // Need to remove the sample rate as it is the zero position
                 StartTime -= new TimeSpan(0, 0, (int)frequency);
@@ -131,7 +131,7 @@ namespace Chart2DControl.Models
             if (spacer == 0) spacer = ts.TotalSeconds / 25;
             if (spacer == 0) spacer = ts.TotalSeconds / 10;
             if (spacer == 0) spacer = ts.TotalSeconds / 5;
-            if (LogEventType == LogEventType.EventCount) 
+            if (LogEventType == LogEventType.Count) 
             {
                 // Count traces get no padding, so Xmax equals the shifted span exactly.
                 spacer = 0;
@@ -178,13 +178,13 @@ namespace Chart2DControl.Models
                     case LogEventType.State://1
                         DrawStateLines(lineSeries, lines, i);
                         break;
-                    case LogEventType.RisingEdge://2
+                    case LogEventType.Rising://2
                         DrawRisingLines(lineSeries, lines, i);
                         break;
-                    case LogEventType.FallingEdge://3
+                    case LogEventType.Falling://3
                         DrawFallingLines(lineSeries, lines, i);
                         break;
-                    case LogEventType.EventCount://4
+                    case LogEventType.Count://4
                         DrawCountLines(lineSeries, lines, i);
                         break;
                 }
@@ -517,7 +517,7 @@ namespace Chart2DControl.Models
                 m_end = lineSeries.LineSeries.Points.Count - 1;
                 // Count bars pair each event with the one before it, so every point, including the
                 // last, gets a bar.
-                if (lineSeries.EventType == LogEventType.EventCount)
+                if (lineSeries.EventType == LogEventType.Count)
                     m_end++;
                 for (int i = start; i < m_end; ++i)
                 {
@@ -527,13 +527,13 @@ namespace Chart2DControl.Models
                         case LogEventType.State://1
                             DrawVisualStateLines(lineSeries, pf, i);
                             break;
-                        case LogEventType.RisingEdge://2
+                        case LogEventType.Rising://2
                             DrawVisualRisingLines(lineSeries, pf, i);
                             break;
-                        case LogEventType.FallingEdge://3
+                        case LogEventType.Falling://3
                             DrawVisualFallingLines(lineSeries, pf, i);
                             break;
-                        case LogEventType.EventCount://4
+                        case LogEventType.Count://4
                             DrawVisualCountLines(lineSeries, pf, i);
                             break;
                     }
@@ -698,8 +698,8 @@ namespace Chart2DControl.Models
 
                     if (m_cs2Y.Xmin == 0)
                     {
-                        // Keep track of percentage
-                        m_percentage += dateY - dateX;
+                        // Keep track of percentage: the run at 1 from the final rise to Xmax
+                        m_percentage += m_cs2Y.Xmax - pt2.X;
                     }
                     if (pt2.X >= m_xMin && pt2.X <= m_xMax) m_eventCount++;
 

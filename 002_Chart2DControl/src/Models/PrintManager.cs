@@ -734,6 +734,18 @@ namespace Chart2DControl.Models
 			}
 		}
 
+		/// <summary>
+		/// Sets up a chart control for a log already loaded, as the printout is set up: title,
+		/// axes, series and alarms. The caller then sets symbols and events and refreshes it.
+		/// </summary>
+		public void CreateChart(Chart2DControlLib ChartControl, ILogFile logFile)
+		{
+			m_logFile = logFile;
+			ChartControl.Open(m_logFile);
+			ConfigureChart(ChartControl, m_logFile.FilePath);
+			AddChartData(ChartControl, m_logFile.FilePath);
+		}
+
 		private void ConfigureChart(Chart2DControlLib ChartControl, string filePath)
 		{
 			try
@@ -925,6 +937,7 @@ namespace Chart2DControl.Models
 				{
 					AddY2Alarms(dataSeries);
 				}
+				colourNo++;
 
 				ChartControl.AddDataSeries(dataSeries);
 			}
@@ -1038,6 +1051,7 @@ namespace Chart2DControl.Models
 								if (to.SeriesName == from.SeriesName)
 								{
 									to.Visible = fromCb.IsChecked.Value;
+									hasChanged = true;
 									break;
 								}
 							}
@@ -1057,6 +1071,7 @@ namespace Chart2DControl.Models
 									// Alarm visibility changes need a refresh that recomputes the
 									// drawing, so this is recorded for the caller.
 									refreshState = true;
+									hasChanged = true;
 									switch (toAlarmTag.ae)
 									{
 										case AlarmVisibleEvent.YLow:

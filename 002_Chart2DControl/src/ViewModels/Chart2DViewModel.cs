@@ -8,6 +8,7 @@ using System.Windows.Media;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Chart2DControl.Models;
+using LogViewer.Models;
 using Lansano.Library.Component.ErrorLog;
 using Lansano.Library.Component.LogFile;
 using Microsoft.Win32;
@@ -453,6 +454,8 @@ namespace Chart2DControl.ViewModels
 
                 m_cs.IsBitmap = false;
                 m_zoomStack.Clear();
+                // AddChart shows the state panel again for a state logger.
+                ShowState = Visibility.Collapsed;
         
                 RemoveResults();
        
@@ -516,7 +519,7 @@ namespace Chart2DControl.ViewModels
 
                     if (m_dc.DataList.Count != 0)
                     {
-                        if (m_dc.IsEventLogger && m_dc.LogEventType == LogEventType.States)
+                        if (m_dc.IsEventLogger && m_dc.LogEventType == LogEventType.State)
                         {
                             ShowState = Visibility.Visible;
                         }
@@ -1686,7 +1689,7 @@ namespace Chart2DControl.ViewModels
                         {
                             switch (eventData.EventType)
                             {
-                                case LogEventType.States:
+                                case LogEventType.State:
                                     // A state segment reads high only when its left value is
                                     // exactly 1.0.
                                     if (ya == 1.0)
@@ -1699,15 +1702,15 @@ namespace Chart2DControl.ViewModels
                                     }
                                     break;
 
-                                case LogEventType.RisingLevel:
+                                case LogEventType.Rising:
                                     result = ShowRisingData(eventData, x, i);
                                     break;
 
-                                case LogEventType.FallingLevel:
+                                case LogEventType.Falling:
                                     result = ShowFallingData(eventData, x, i);
                                     break;
 
-                                case LogEventType.AccumulatedCount:
+                                case LogEventType.Count:
                                     result = ShowCountData(eventData, x, i);
                                     break;
                             }
