@@ -10,13 +10,11 @@ namespace WiFi_TH
     public partial class networks : Form
     {
         private outerwin m_parent;
-        private serialportform m_sport;
 
         public networks(outerwin frm1, serialportform sport, connect con)
         {
             InitializeComponent();
             m_parent = frm1;
-            m_sport = sport;
             // The port step is done; its page is kept out of the way until the set-up closes.
             con.Hide();
             networklist.Columns.Add("Network", 250);

@@ -142,7 +142,6 @@ namespace SensorStandIn
         public string Networks = "1,HomeNet,-60,S3\r\n2,Office,-75,S2\r\n3,Guest,-91,S0";
         public List<string> Received = new List<string>();
         string network = "";
-        double firstReading = 21.5, firstHumidity = 40;
 
         /// <summary>
         /// The reply to one command line, e.g. "#SG" or "#SC=...".
@@ -216,7 +215,7 @@ namespace SensorStandIn
                         Console.WriteLine(line.Trim() + " -> " + reply.Replace("\r\n", " | "));
                         if (reply == "#TC:1" && Received.Any(r => r.StartsWith("#TS")))
                         {
-                            Console.WriteLine("first reading: " + Describe(Send(Readings(0x4A, 0, 0, new[] { firstReading, firstHumidity }), 2000)));
+                            Console.WriteLine("first reading: " + Describe(Send(Readings(0x4A, 0, 0, new[] { 21.5, 40.0 }), 2000)));
                         }
                     }
                 }

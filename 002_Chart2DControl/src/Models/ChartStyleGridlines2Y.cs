@@ -54,7 +54,6 @@ namespace Chart2DControl.Models
         public bool IsXTickMarks { get; set; }
         public bool IsYTickMarks { get; set; }
         public bool IsY2TickMarks { get; set; }
-        public XAxisFormatEnum XAxisFormat { get; set; }
 
         /// <summary>
         /// Sizes and places the plot area in the text canvas, writes the tick labels around it and

@@ -22,7 +22,6 @@ namespace Chart2DControl.Views
         private bool m_isYMajorTickMarks = true;
         private bool m_isY2MajorTickMarks = true;
         private bool m_isShowCheckBoxes = true;
-        private XAxisFormatEnum m_xAxisFormat = XAxisFormatEnum.Auto;
 
         public Chart2DControlLib(IErrorLog errorLog)
         {
@@ -83,7 +82,6 @@ namespace Chart2DControl.Views
                 cs.IsXTickMarks = m_isXMajorTickMarks;
                 cs.IsYTickMarks = m_isYMajorTickMarks;
                 cs.IsY2TickMarks = m_isY2MajorTickMarks;
-                cs.XAxisFormat = m_xAxisFormat;
             }
             if (m_vm.Legend != null)
             {
@@ -219,14 +217,10 @@ namespace Chart2DControl.Views
             }
         }
 
-        public XAxisFormatEnum XAxisFormat
-        {
-            set
-            {
-                m_xAxisFormat = value;
-                ApplyOptions();
-            }
-        }
+        /// <summary>
+        /// Auto is the only format: tick labels show the time with the date under it.
+        /// </summary>
+        public XAxisFormatEnum XAxisFormat { get; set; }
 
         public bool IsY2Grid
         {
