@@ -51,7 +51,7 @@ namespace WiFi_TH
                 }
                 ListViewItem item = new ListViewItem(new string[] {
                     dr["sensorname"].ToString(), dr["sensortype"].ToString(), temperature, humidity,
-                    dr["battery"] == DBNull.Value ? "" : dr["battery"] + "%", dr["rssi"].ToString(),
+                    dr["battery"] == DBNull.Value ? "" : dr["battery"] + "%", dr["rssi"] == DBNull.Value ? "" : (Convert.ToInt32(dr["rssi"]) / 10).ToString(),
                     dr["alarmon"] != DBNull.Value && Convert.ToBoolean(dr["alarmon"]) ? "Alarm" : "",
                     state, dr["maxreaddate"].ToString() });
                 item.Tag = dr["sensorid"];

@@ -66,7 +66,7 @@ namespace WiFi_TH
             this.namelabel.Text = "Name:";
             this.namelabel.Location = new System.Drawing.Point(0, 2);
             this.namelabel.Name = "namelabel";
-            this.namelabel.Size = new System.Drawing.Size(220, 20);
+            this.namelabel.Size = new System.Drawing.Size(190, 20);
             // 
             // namebox
             // 
@@ -82,7 +82,7 @@ namespace WiFi_TH
             this.periodlabel.Text = "Sample period (seconds):";
             this.periodlabel.Location = new System.Drawing.Point(0, 42);
             this.periodlabel.Name = "periodlabel";
-            this.periodlabel.Size = new System.Drawing.Size(220, 20);
+            this.periodlabel.Size = new System.Drawing.Size(190, 20);
             // 
             // periodbox
             // 
@@ -99,7 +99,7 @@ namespace WiFi_TH
             this.nosampleslabel.Text = "Readings per transmission:";
             this.nosampleslabel.Location = new System.Drawing.Point(0, 82);
             this.nosampleslabel.Name = "nosampleslabel";
-            this.nosampleslabel.Size = new System.Drawing.Size(220, 20);
+            this.nosampleslabel.Size = new System.Drawing.Size(190, 20);
             // 
             // nosamplesbox
             // 
@@ -116,7 +116,7 @@ namespace WiFi_TH
             this.unitlabel.Text = "Temperature unit:";
             this.unitlabel.Location = new System.Drawing.Point(0, 122);
             this.unitlabel.Name = "unitlabel";
-            this.unitlabel.Size = new System.Drawing.Size(220, 20);
+            this.unitlabel.Size = new System.Drawing.Size(190, 20);
             // 
             // celsiusbutton
             // 
