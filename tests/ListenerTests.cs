@@ -83,6 +83,8 @@ public class ListenerTests
     Until( () => Column( "maxsamplestart", 19 ).Equals( 7L ) );
     s.Send( s.Readings( ProbeOkBattery90, 7, 0, new[] { 23.5, 40 } ), 5000 );
     Until( () => Number( "temperature", 19 ) == 23.5 );
+    // the listener may still be rewriting the file
+    Until( () => DataLines( 19 ).Length == 2 && DataLines( 19 )[1].Split( ',' )[1] == "23.5" );
     Assert.Equal( new[] { "5", "7" }, DataLines( 19 ).Select( l => l.Split( ',' )[3] ) );
     Assert.Equal( "23.5", DataLines( 19 )[1].Split( ',' )[1] );
   }

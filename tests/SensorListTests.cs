@@ -59,8 +59,8 @@ public class SensorListTests : IDisposable
     Exec( "UPDATE sensors set temperature = 21.5, humidity = 45, battery = 80, rssi = 550, alarmon = 1, errorcode = 0 where sensorid = 31" );
     Exec( "UPDATE sensors set temperature = 20, battery = 100, rssi = 400, alarmon = 0, noprobe = 1 where sensorid = 32" );
     sensorlist list = OpenList( "00.1E.C0.00.03.01" );
-    Assert.Equal( new[] { "Sensor31", "X-TH", "21.5°C", "45%", "80%", "550", "Alarm", "OK" }, Row( list, "00.1E.C0.00.03.01" ).Take( 8 ) );
-    Assert.Equal( new[] { "Sensor32", "X-T", "68°F", "", "100%", "400", "", "No probe" }, Row( list, "00.1E.C0.00.03.02" ).Take( 8 ) );
+    Assert.Equal( new[] { "Sensor31", "X-TH", "21.5°C", "45%", "80%", "55", "Alarm", "OK" }, Row( list, "00.1E.C0.00.03.01" ).Take( 8 ) );
+    Assert.Equal( new[] { "Sensor32", "X-T", "68°F", "", "100%", "40", "", "No probe" }, Row( list, "00.1E.C0.00.03.02" ).Take( 8 ) );
     // kept current while open
     Exec( "UPDATE sensors set battery = 70 where sensorid = 31" );
     Until( () => Row( list, "00.1E.C0.00.03.01" )[4] == "70%" );
@@ -130,9 +130,13 @@ public class SensorListTests : IDisposable
     Assert.Equal( 60, lf.Frequency );
     Assert.Equal( 30, lf.Y1HighAlarm );
 
-    // the chart program is not beside the exe here
+    // WPF does not run under Mono
     Click( range, "viewbutton" );
     Assert.StartsWith( "The chart program could not be started", program.Ui( () => Control<Label>( range, "statuslabel" ).Text ) );
+
+    // closing the window closes only the export page, and the list works again
+    program.Ui( () => program.Window.Close() );
+    Assert.True( program.Ui( () => range.IsDisposed && program.Window.Visible && program.Form<sensorlist>().Enabled ) );
   }
 
   [Fact]

@@ -109,15 +109,17 @@ public class SetupTests : IDisposable
     sensorset_tc set = Until( () => program.Form<sensorset_tc>() );
     Assert.Equal( 3m, program.Ui( () => Control<NumericUpDown>( set, "probebox" ).Value ) );
     Assert.Equal( 30m, program.Ui( () => Control<NumericUpDown>( set, "delaybox" ).Value ) );
+    Assert.True( program.Ui( () => Control<CheckBox>( set, "auditbox" ).Checked ) );
+    program.Ui( () => { Control<NumericUpDown>( set, "probebox" ).Value = 5; Control<NumericUpDown>( set, "delaybox" ).Value = 45; Control<CheckBox>( set, "auditbox" ).Checked = false; } );
     Click( set, "nextbutton" );
     Click( Until( () => program.Form<success>() ), "nextbutton" );
     Until( () => program.Form<final>() );
-    Assert.Contains( "#SM=1", sensor.Received );
-    Assert.Contains( "#SP=3", sensor.Received );
-    Assert.Contains( "#AS=1,,,,30,30", sensor.Received );
-    Assert.Equal( 3L, Scalar( "SELECT probetype from sensors where macaddress = '00.1E.C0.00.01.02'" ) );
-    Assert.Equal( 30L, Scalar( "SELECT alarmdelay from sensors where macaddress = '00.1E.C0.00.01.02'" ) );
-    Assert.Equal( 1L, Scalar( "SELECT audit from sensors where macaddress = '00.1E.C0.00.01.02'" ) );
+    Assert.Contains( "#SM=0", sensor.Received );
+    Assert.Contains( "#SP=5", sensor.Received );
+    Assert.Contains( "#AS=1,,,,45,45", sensor.Received );
+    Assert.Equal( 5L, Scalar( "SELECT probetype from sensors where macaddress = '00.1E.C0.00.01.02'" ) );
+    Assert.Equal( 45L, Scalar( "SELECT alarmdelay from sensors where macaddress = '00.1E.C0.00.01.02'" ) );
+    Assert.Equal( 0L, Scalar( "SELECT audit from sensors where macaddress = '00.1E.C0.00.01.02'" ) );
   }
 
   [Fact]

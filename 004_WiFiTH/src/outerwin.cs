@@ -887,7 +887,9 @@ namespace WiFi_TH
         private void closetimer_Tick(object sender, EventArgs e)
         {
             closetimer.Enabled = false;
-            Application.Exit();
+            // Closing the main window closes its pages first, the listener among them, while the
+            // data file is still open; Application.Exit would close the main window first.
+            this.Close();
         }
 
         private void outerwin_FormClosing(object sender, FormClosingEventArgs e)
@@ -897,6 +899,7 @@ namespace WiFi_TH
             if (globalclass.inDates)
             {
                 this.hidedaterange();
+                formFreezer.Unfreeze(true);
                 e.Cancel = true;
             }
             else

@@ -140,6 +140,12 @@ namespace SensorStandIn
         public string Firmware = "FV1.20";
         public string Settings = "Sensor1,60,1,30.0,10.0,80.0,20.0,0,0,0,0,1,0";
         public string Networks = "1,HomeNet,-60,S3\r\n2,Office,-75,S2\r\n3,Guest,-91,S0";
+        // what #TT, #GP, #AG, #GM and #GT read; #TP, #SP, #AS, #SM and #ST set them
+        public string ProbeSetup = "2,1";
+        public string Probe = "3";
+        public string AlarmSetup = "1,0,0,0,30,30";
+        public string Audit = "1";
+        public string Timing = "300,0";
         public List<string> Received = new List<string>();
         string network = "";
 
@@ -162,12 +168,30 @@ namespace SensorStandIn
                 case "#VR": return "#VR:1," + Firmware + ",HV1.0," + Product;
                 case "#MR": return "#MR:1:" + BitConverter.ToString(Mac).Replace('-', '.');
                 case "#SR": return "#SR:1\r\n" + Networks;
-                case "#TT": return "#TT:1:2,1";
-                case "#GP": return "#GP:1:3";
+                case "#TT": return "#TT:1:" + ProbeSetup;
+                case "#GP": return "#GP:1:" + Probe;
                 case "#SG": return "#SG:1:" + Settings;
-                case "#AG": return "#AG:1:1,0,0,0,30,30";
-                case "#GM": return "#GM:1:1";
-                case "#GT": return "#GT:1:300,0";
+                case "#AG": return "#AG:1:" + AlarmSetup;
+                case "#GM": return "#GM:1:" + Audit;
+                case "#GT": return "#GT:1:" + Timing;
+                case "#TP":
+                    // the probe type; the number of probes stays
+                    ProbeSetup = args + ProbeSetup.Substring(ProbeSetup.IndexOf(','));
+                    return "#TP:1";
+                case "#SP":
+                    Probe = args;
+                    return "#SP:1";
+                case "#AS":
+                    // an empty field keeps its value
+                    string[] alarms = AlarmSetup.Split(',');
+                    AlarmSetup = string.Join(",", args.Split(',').Select((v, i) => v == "" && i < alarms.Length ? alarms[i] : v));
+                    return "#AS:1";
+                case "#SM":
+                    Audit = args;
+                    return "#SM:1";
+                case "#ST":
+                    Timing = args;
+                    return "#ST:1";
                 case "#SC":
                     Settings = args;
                     return "#SC:1";
@@ -180,7 +204,7 @@ namespace SensorStandIn
                     string ip = ps.Length > 4 && ps[4].Trim('0', '.') != "" ? ps[4] : ps.Length > 3 ? string.Join(".", ps[3].Split('.').Take(3).Select(o => Convert.ToInt32(o).ToString())) + ".250" : "";
                     return "#AN:1:" + ip;
                 default:
-                    // #AK #PK #S1 #S2 #S3 #TC #ST #TP #SM #SP #AS #SK #TS #DA #CS
+                    // #AK #PK #S1 #S2 #S3 #TC #SK #TS #DA #CS
                     return cmd + ":1";
             }
         }
