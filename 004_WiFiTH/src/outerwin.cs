@@ -899,7 +899,12 @@ namespace WiFi_TH
             if (globalclass.inDates)
             {
                 this.hidedaterange();
-                formFreezer.Unfreeze(true);
+                // As in cancelit: the list under the page takes input again.
+                if (formFreezer != null)
+                {
+                    formFreezer.Unfreeze(true);
+                    formFreezer = null;
+                }
                 e.Cancel = true;
             }
             else
