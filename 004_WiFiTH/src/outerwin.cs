@@ -174,7 +174,7 @@ namespace WiFi_TH
             {
                 MessageBox.Show("Error connecting to data file, please restart and try again", "Error Connecting", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 // Exit is left to the 200 ms closetimer tick so Load returns before
-                // Application.Exit runs.
+                // the window closes.
                 closetimer.Enabled = true;
             }
         }
