@@ -174,7 +174,9 @@ public class ListenerTests
     Assert.Equal( 120L, Column( "sampleperiod", 16 ) );
     Assert.Equal( 0L, Column( "updated", 16 ) );
     Assert.Equal( 0L, Scalar( "SELECT count(*) from oldsensors where sensorid = 16" ) );
-    Assert.Single( DataLines( 16 ) );
+    // the listener closes the restarted file after it sets maxsamplestart
+    Until( () => DataLines( 16 ).Length == 1 );
+    Assert.Equal( "19", Assert.Single( DataLines( 16 ) ).Split( ',' )[1] );
   }
 
   [Fact]
