@@ -79,9 +79,10 @@ public class ListenerTests
     Sensor s = new Sensor( "00.1E.C0.00.00.19", "0102" );
     s.Send( s.Readings( ProbeOkBattery90, 5, 0, new[] { 21.5, 40 } ), 5000 );
     Until( () => Column( "maxsamplestart", 19 ).Equals( 5L ) );
-    s.Send( s.Readings( ProbeOkBattery90, 7, 0, new[] { 22.5, 40 } ), 5000 );
+    // a reading that comes while the listener still holds the last one gets no ack; a sensor sends it again
+    Until( () => s.Send( s.Readings( ProbeOkBattery90, 7, 0, new[] { 22.5, 40 } ), 5000 ) );
     Until( () => Column( "maxsamplestart", 19 ).Equals( 7L ) );
-    s.Send( s.Readings( ProbeOkBattery90, 7, 0, new[] { 23.5, 40 } ), 5000 );
+    Until( () => s.Send( s.Readings( ProbeOkBattery90, 7, 0, new[] { 23.5, 40 } ), 5000 ) );
     Until( () => Number( "temperature", 19 ) == 23.5 );
     // the listener may still be rewriting the file
     Until( () => DataLines( 19 ).Length == 2 && DataLines( 19 )[1].Split( ',' )[1] == "23.5" );
@@ -195,7 +196,7 @@ public class ListenerTests
     s.Send( s.Readings( ProbeOkBattery90, 1, 0, new[] { 20.0, 40 } ), 5000 );
     Until( () => Column( "maxsamplestart", 17 ).Equals( 1L ) );
     string[] before = Directory.GetFiles( Exports, "sensor17_*.txt" );
-    s.Send( s.Readings( ProbeOkBattery90, 2, 0, new[] { -3276.8, 0 } ), 5000 );
+    Until( () => s.Send( s.Readings( ProbeOkBattery90, 2, 0, new[] { -3276.8, 0 } ), 5000 ) );
     Until( () => Column( "maxsamplestart", 17 ).Equals( 2L ) );
     Assert.Equal( 1L, Column( "errorcode", 17 ) );
     Assert.Equal( 20.0, Number( "temperature", 17 ) );
