@@ -88,6 +88,18 @@ public class LogFileTests
   }
 
   [Fact]
+  public void ReloadWithoutSecondAxisOrEventsClearsBoth()
+  {
+    ILogFile lf = Load( "A,Time,T (°C),Humidity (%RH),Event\r\n1,13/12/2026 10:00:00,5,40,1\r\n" );
+    Assert.True( lf.IsY2Axis && lf.gotEvents );
+    Assert.True( lf.Load( Write( "B,Time,T (°C)\r\n1,13/12/2026 10:00:00,7\r\n2,13/12/2026 10:01:00,9\r\n" ) ) );
+    Assert.False( lf.IsY2Axis );
+    Assert.False( lf.gotEvents );
+    Assert.Empty( lf.Y2Positions );
+    Assert.Equal( 9, lf.Y1Max );
+  }
+
+  [Fact]
   public void LoadColums_ReturnsFirstLineWithoutNull()
   {
     ILogFile lf = new LogFile( new ErrorLog() );

@@ -482,6 +482,7 @@ namespace Lansano.Library.Component.LogFile
         m_filePath = filePath;
         m_errorMessage = "";
         m_errors = 0;
+        m_gotEvents = false;
         m_logRecords.Clear();
 
         List<int> eventpos = new List<int>();
@@ -643,6 +644,7 @@ namespace Lansano.Library.Component.LogFile
     {
       m_y1Pos = new List<int>();
       m_y2Pos = new List<int>();
+      m_isY2Axis = false;
 
       // Columns 0 and 1 hold the title and timestamp. Column 2 is always the first y1 reading, and
       // its bracketed unit defines the y1 axis.
