@@ -332,15 +332,17 @@ namespace LogViewer.Views
             try
             {
                 // "FileDrop" is the DataFormats.FileDrop name. Only the first path is opened, and
-                // any exception from opening ends the drop without further action.
+                // an exception from opening is logged and shown.
                 string[] files = e.Data.GetData("FileDrop") as string[];
                 if (files != null && files.Length > 0)
                 {
                     mvm.OpenCommand.Execute(files[0]);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                new Lansano.Library.Component.ErrorLog.ErrorLog().Error("Failed to open dropped file: " + ex.Message);
+                MessageBox.Show(this, ex.Message, "Open", MessageBoxButton.OK, MessageBoxImage.Warning);
             }
         }
     }
