@@ -204,6 +204,21 @@ public class ListenerTests
   }
 
   [Fact]
+  public void Restart_ClearsADataFileWhoseTailHoldsNoWholeReading()
+  {
+    Exec( "UPDATE closing set request_close = 1" );
+    Until( () => (long)Scalar( "SELECT safe_to_close from closing" ) == 1 );
+    AddSensor( 20, "00.1E.C0.00.00.20", "TH" );
+    File.AppendAllText( Path.Combine( Application.StartupPath, "sensor20.wdf" ), "2026-12-13 10:00:00,20,40,1,2026-12-13 10:00:00\r\n" + string.Concat( Enumerable.Repeat( "cut\r\n", 30 ) ) );
+    // as at a new start, when the listener checks the tails of the data files
+    globalclass.recreateData = false;
+    program.Window.BeginInvoke( (Action)program.Window.showlistener );
+    Sensor s = new Sensor( "00.1E.C0.00.00.20", "0102" );
+    Until( () => s.Send( s.Readings( ProbeOkBattery90, 1, 0, new[] { 21.0, 40 } ), 1000 ) );
+    Until( () => DataLines( 20 ).Length == 1 && DataLines( 20 )[0].Split( ',' )[1] == "21" );
+  }
+
+  [Fact]
   public void CloseRequest_StopsTheListenerAndSaysItIsSafe()
   {
     Exec( "UPDATE closing set request_close = 1" );

@@ -1,7 +1,9 @@
 extern alias wifith;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Lansano.Library.Component.ErrorLog;
 using Lansano.Library.Component.LogFile;
@@ -116,11 +118,15 @@ public class SensorListTests : IDisposable
     AddSensor( 35, mac, "X-TH" );
     File.AppendAllText( Path.Combine( Application.StartupPath, "sensor35.wdf" ),
       "2026-12-13 10:00:00,21.5,40,1,2026-12-13 10:02:00\n2026-12-13 10:01:00,22,41,1,2026-12-13 10:02:00\n2026-12-13 10:02:00,22.5,42,1,2026-12-13 10:02:00\n" );
+    // another sensor's current export stays
+    string other = Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.Personal ), "WiFi Sensors", "sensor350_1_1_2026_0_0_0_1_1_2026_0_1_0_current.txt" );
+    File.WriteAllText( other, "" );
     Click( OpenList( mac ), "exportbutton" );
     daterange range = Until( () => program.Form<daterange>() );
     string csv = globalclass.CSVfilename;
+    Assert.True( File.Exists( other ) );
     Assert.EndsWith( "sensor35_13_12_2026_10_0_0_13_12_2026_10_2_0_current.txt", csv );
-    Assert.Equal( new[] { "Sensor35,Time,Temperature(°C),High Alarm,Low Alarm,High Alarm rh,Low Alarm rh", "1,13/12/2026 10:00:00,21.5,30,10,80,20", "2,13/12/2026 10:01:00,22,30,10,80,20", "3,13/12/2026 10:02:00,22.5,30,10,80,20" },
+    Assert.Equal( new[] { "Sensor35,Time,Temperature(°C),High Alarm,Low Alarm,High Alarm rh,Low Alarm rh", "1,13/12/2026 10:00:00,21.5,30,10,80,20", "2,13/12/2026 10:01:00,22.0,30,10,80,20", "3,13/12/2026 10:02:00,22.5,30,10,80,20" },
       File.ReadAllLines( csv ) );
     Assert.Equal( "From 13/12/2026 10:00:00 to 13/12/2026 10:02:00 (3 readings)", program.Ui( () => Control<Label>( range, "spanlabel" ).Text ) );
 
@@ -137,6 +143,37 @@ public class SensorListTests : IDisposable
     // closing the window closes only the export page, and the list works again
     program.Ui( () => program.Window.Close() );
     Assert.True( program.Ui( () => range.IsDisposed && program.Window.Visible && program.Form<sensorlist>().Enabled ) );
+  }
+
+  [Fact]
+  public void FahrenheitExport_ConvertsTheLimitsUnderACommaCulture()
+  {
+    AddSensor( 37, "00.1E.C0.00.03.07", "X-TH", 0 );
+    Exec( "UPDATE sensors set tempmax = 30.5 where sensorid = 37" );
+    File.AppendAllText( Path.Combine( Application.StartupPath, "sensor37.wdf" ), "2026-12-13 10:00:00,20,40,1,2026-12-13 10:00:00\n" );
+    CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+    Thread.CurrentThread.CurrentCulture = new CultureInfo( "de-DE" );
+    try
+    {
+      Assert.True( globalclass.createCSV( 37, true, false, false ) );
+    }
+    finally
+    {
+      Thread.CurrentThread.CurrentCulture = culture;
+    }
+    Assert.Equal( "1,13/12/2026 10:00:00,68.0,86.9,50,80,20", File.ReadAllLines( globalclass.CSVfilename )[1] );
+  }
+
+  [Fact]
+  public void Archive_RenamesOnlyThisSensorsExports()
+  {
+    string dir = Path.Combine( Path.GetTempPath(), Guid.NewGuid().ToString( "N" ) );
+    Directory.CreateDirectory( dir );
+    File.WriteAllText( Path.Combine( dir, "sensor1_1_1_2026_0_0_0_1_1_2026_0_1_0.txt" ), "" );
+    File.WriteAllText( Path.Combine( dir, "sensor12_1_1_2026_0_0_0_1_1_2026_0_1_0.txt" ), "" );
+    Assert.True( globalclass.archiveIt( dir, 1 ) );
+    Assert.Equal( new[] { "oldsensor1_1_1_2026_0_0_0_1_1_2026_0_1_0.txt", "sensor12_1_1_2026_0_0_0_1_1_2026_0_1_0.txt" },
+      Directory.GetFiles( dir ).Select( Path.GetFileName ).OrderBy( n => n ) );
   }
 
   [Fact]

@@ -325,6 +325,7 @@ namespace WiFi_TH
                                                     {
                                                         createError = true;
                                                     }
+                                                    break;
                                                 }
 
                                             } while (split.Length != 5);
@@ -1292,7 +1293,7 @@ namespace WiFi_TH
 
                 else if (Convert.ToInt32(split1[1]) > 7)
                 {
-                    split1[0] = (Convert.ToInt32(split1[0]) + 1).ToString();
+                    split1[0] = (Convert.ToInt32(split1[0]) + (split1[0].StartsWith("-") ? -1 : 1)).ToString();
                     return split1[0];
                 }
                 else
@@ -1807,6 +1808,7 @@ namespace WiFi_TH
 
                                 }
                                 catch { }
+                                dtstart = dtstart.AddSeconds(header.samplePeriod);
                             }
                         }
                         txtwrdata.Close();

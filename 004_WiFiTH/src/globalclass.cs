@@ -820,7 +820,7 @@ namespace WiFi_TH
 
                     foreach (string filename in filenames)
                     {
-                        if (filename.ToLower().Contains("sensor" + sensorid.ToString()) && filename.ToLower().Contains("current"))
+                        if (filename.ToLower().Contains("sensor" + sensorid.ToString() + "_") && filename.ToLower().Contains("current"))
                         {
                             try
                             {
@@ -878,7 +878,7 @@ namespace WiFi_TH
                     {
                         // Under a culture with a comma decimal separator, ToString gives "70,5".
                         // Replacing the comma with a dot keeps the value in a single CSV field.
-                        maxtemp = CelsiusToFahrenheit(Convert.ToDouble(maxtemp, System.Globalization.CultureInfo.InvariantCulture)).ToString().Replace(",", ".");
+                        maxtemp = CelsiusToFahrenheit(Convert.ToDouble(maxtemp)).ToString().Replace(",", ".");
                     }
                     else
                     {
@@ -894,7 +894,7 @@ namespace WiFi_TH
 
                     if (tempunit2 != "1")
                     {
-                        mintemp = CelsiusToFahrenheit(Convert.ToDouble(mintemp, System.Globalization.CultureInfo.InvariantCulture)).ToString().Replace(",", ".");
+                        mintemp = CelsiusToFahrenheit(Convert.ToDouble(mintemp)).ToString().Replace(",", ".");
                     }
                     else
                     {
@@ -989,7 +989,7 @@ namespace WiFi_TH
                                 {
                                     if (tempunit2 == "1")
                                     {
-                                        fv = fv + string.Format("{0:0.00}", values2[1].Replace(",", ".")) + ",";
+                                        fv = fv + string.Format("{0:0.00}", Convert.ToDouble(values2[1].Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture)).Replace(",", ".") + ",";
                                     }
                                     else
                                     {
@@ -1003,7 +1003,7 @@ namespace WiFi_TH
                                 {
                                     if (tempunit2 == "1")
                                     {
-                                        fv = fv + string.Format("{0:0.0}", values2[1].Replace(",", ".")) + ",";
+                                        fv = fv + string.Format("{0:0.0}", Convert.ToDouble(values2[1].Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture)).Replace(",", ".") + ",";
                                     }
                                     else
                                     {
@@ -1034,11 +1034,11 @@ namespace WiFi_TH
 
                                 if (sensortype == "EL-WIFI-TH")
                                 {
-                                    fv = fv + string.Format("{0:0.0}", values2[2].Replace(",", ".")) + ",";
+                                    fv = fv + string.Format("{0:0.0}", Convert.ToDouble(values2[2].Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture)).Replace(",", ".") + ",";
                                 }
                                 else if (sensortype == "EL-WIFI-TH+")
                                 {
-                                    fv = fv + string.Format("{0:0.00}", values2[2].Replace(",", ".")) + ",";
+                                    fv = fv + string.Format("{0:0.00}", Convert.ToDouble(values2[2].Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture)).Replace(",", ".") + ",";
                                 }
 
                                 if (humlow != "" && humlow != "0")
@@ -1072,22 +1072,22 @@ namespace WiFi_TH
                                         {
                                             if (tempunit2 == "1")
                                             {
-                                                fv = fv + string.Format("{0:0.0}", dp).Replace(",", ".") + ",";
+                                                fv = fv + string.Format("{0:0.00}", dp).Replace(",", ".") + ",";
                                             }
                                             else
                                             {
-                                                fv = fv + string.Format("{0:0.0}", CelsiusToFahrenheit(dp)).Replace(",", ".") + ",";
+                                                fv = fv + string.Format("{0:0.00}", CelsiusToFahrenheit(dp)).Replace(",", ".") + ",";
                                             }
                                         }
                                         else
                                         {
                                             if (tempunit2 == "1")
                                             {
-                                                fv = fv + string.Format("{0:0.00}", dp).Replace(",", ".") + ",";
+                                                fv = fv + string.Format("{0:0.0}", dp).Replace(",", ".") + ",";
                                             }
                                             else
                                             {
-                                                fv = fv + string.Format("{0:0.00}", CelsiusToFahrenheit(dp)).Replace(",", ".") + ",";
+                                                fv = fv + string.Format("{0:0.0}", CelsiusToFahrenheit(dp)).Replace(",", ".") + ",";
                                             }
 
                                         }
@@ -1176,8 +1176,8 @@ namespace WiFi_TH
         
         /// <summary>
         /// Renames this sensor's .txt exports to the "oldsensor" form. It also renames matching
-        /// .wdf copies in datacopypath that contain this machine's name. Returns true in every
-        /// case, and an exception shows only as a message box.
+        /// .wdf copies in datacopypath that contain this machine's name. A failed rename is shown
+        /// in a message box and returns false.
         /// </summary>
         public static bool archiveIt(string newPath, int sensorid)
         {
@@ -1189,8 +1189,8 @@ namespace WiFi_TH
 
                 foreach (string filename in filenames)
                 {
-                    if (filename.ToLower().Contains("sensor" + sensorid.ToString()) 
-                        && !filename.ToLower().Contains("oldsensor" + sensorid.ToString()))
+                    if (filename.ToLower().Contains("sensor" + sensorid.ToString() + "_") 
+                        && !filename.ToLower().Contains("oldsensor" + sensorid.ToString() + "_"))
                     {
                         File.Move(filename, filename.Replace("sensor", "oldsensor"));                            
                     }
@@ -1203,8 +1203,8 @@ namespace WiFi_TH
                     foreach (string filename in filenames)
                     {
                         if (filename.ToLower().Contains(System.Environment.MachineName.ToString().ToLower())
-                           && filename.ToLower().Contains(Config.sensorname.ToLower() + sensorid.ToString())
-                           && !filename.ToLower().Contains("old " + Config.sensorname.ToLower() + sensorid.ToString()))
+                           && filename.ToLower().Contains(Config.sensorname.ToLower() + sensorid.ToString() + "_")
+                           && !filename.ToLower().Contains("old" + Config.sensorname.ToLower() + sensorid.ToString() + "_"))
                         {
 
                             File.Move(filename, filename.Replace(Config.sensorname, "old" + Config.sensorname));
@@ -1212,10 +1212,10 @@ namespace WiFi_TH
                     }
                 }
             }                
-            catch
+            catch (Exception ex)
             {
-                MessageBox.Show("hello");
-                
+                MessageBox.Show("Error archiving files" + Environment.NewLine + Environment.NewLine + ex.Message);
+                return false;
             }
             
             return true;
@@ -1231,8 +1231,8 @@ namespace WiFi_TH
 
             foreach (string filename in filenames)
             {
-                if (filename.ToLower().Contains("sensor" + sensorid.ToString())
-                    || filename.ToLower().Contains("oldsensor" + sensorid.ToString()))
+                if (filename.ToLower().Contains("sensor" + sensorid.ToString() + "_")
+                    || filename.ToLower().Contains("oldsensor" + sensorid.ToString() + "_"))
                 {
                     string basefilename = filename.Substring(filename.LastIndexOf("\\")+1);
                     try
@@ -1429,6 +1429,7 @@ namespace WiFi_TH
                 // Both throw into the catch and yield false. Any value present counts as
                 // installed.
                 string var = rk.GetValue("Version").ToString();
+                rk.Close();
             }
             catch
             {

@@ -132,6 +132,7 @@ namespace WiFi_TH
                                     {
                                         retrycnt++;
                                     }
+                                    checkit = 100;
                                 }
                             }
                             // Recovery did not reach #AK:1, so leave the outer loop, close the
@@ -1235,6 +1236,7 @@ namespace WiFi_TH
                                             {
                                                 retrycnt++;
                                             }
+                                            checkit = 100;
                                         }
                                     }
                                     continue;
@@ -1271,6 +1273,7 @@ namespace WiFi_TH
                                         {
                                             retrycnt++;
                                         }
+                                        checkit = 100;
                                     }
                                 }
                                 continue;
@@ -1310,6 +1313,7 @@ namespace WiFi_TH
                                 {
                                     retrycnt++;
                                 }
+                                checkit = 100;
                             }
                         }
                         continue;
@@ -1414,6 +1418,7 @@ namespace WiFi_TH
                                 // #TC is sent at most three times here, and 9 means #TC:1 arrived.
                                 do
                                 {
+                                    checkit = 7;
                                     readingval.Text = "";
                                     serialPort1.WriteLine("#TC" + System.Environment.NewLine);
                                     retryval = 0;
@@ -1959,6 +1964,7 @@ namespace WiFi_TH
                                                                 if (!globalclass.createCSV(newsensorid, false, true, true))
                                                                 {
                                                                     System.Windows.Forms.MessageBox.Show("Error creating data file");
+                                                                    returnvalue = false;
                                                                 }
                                                             }
                                                             dbWindowsCmd = new System.Data.OleDb.OleDbCommand("UPDATE sensors set sensorname = ?, tempunit = ?, ipaddress = ?, dateadded = now(), sampleperiod = ?, oldsampleperiod = ?, nosamples = ?, tempminalarm = ?, tempmin = ?, tempmaxalarm = ?, tempmax = ?, humidminalarm = ?, humidmin = ?, humidmaxalarm = ?, humidmax = ?, tempalarmhold = ?, humidalarmhold = ?, updated = 0, ssid = ?, sensortype = ?, firmwareversion = ?, probetype = ?, alarmdelay = ?, audit = ? where macaddress = ?", globalclass.dbconn);
@@ -2408,6 +2414,7 @@ namespace WiFi_TH
                                 {
                                     retrycnt++;
                                 }
+                                checkit = 100;
                             }
                         }
                         checkit = 0;
