@@ -134,9 +134,10 @@ namespace Chart2DControl.Models
         if (pt.X >= m_cs2Y.Xmin)
         {
           bFirst = true;
-          // A fresh row for each sample, so values and names from the previous row never carry
-          // over.
+          // A fresh row and alarm slot for each sample, so values, names and slots from the
+          // previous row never carry over.
           outputSeries = new OutputSeries();
+          alarmIndex = 1;
           foreach (DataSeries d in DataList)
           {
             DataSeries2Y d2Y = (DataSeries2Y)d;

@@ -369,7 +369,7 @@ namespace Chart2DControl.Models
             pt = new Point(ts.TotalSeconds, 1);
             lines.Points.Add(m_cs2Y.NormalizePoint(pt, ref pastHalf));
 
-            if (index == m_end - 2)
+            if (index == m_end - 1)
             {
                 pt = new Point(ts.TotalSeconds, 0);
                 lines.Points.Add(m_cs2Y.NormalizePoint(pt));
@@ -407,7 +407,7 @@ namespace Chart2DControl.Models
             pt = new Point(ts.TotalSeconds, 0);
             lines.Points.Add(m_cs2Y.NormalizePoint(pt, ref pastHalf));
 
-            if (index == m_end - 2)
+            if (index == m_end - 1)
             {
                 pt = new Point(ts.TotalSeconds, 1);
                 lines.Points.Add(m_cs2Y.NormalizePoint(pt));
@@ -457,7 +457,7 @@ namespace Chart2DControl.Models
         public override void AddVisualLines()
         {
             // An unset WPF Width is NaN, so nothing is drawn until the canvas has a size.
-            if (m_cs2Y.ChartCanvas.Width.ToString() == "NaN") return;
+            if (double.IsNaN(m_cs2Y.ChartCanvas.Width)) return;
 
             // Reset global parameters
             m_tempX = -1;

@@ -83,7 +83,7 @@ namespace Chart2DControl.Models
 				System.Windows.Media.Brushes.Green,
 				System.Windows.Media.Brushes.Blue,
 				System.Windows.Media.Brushes.DarkRed,
-				System.Windows.Media.Brushes.DarkRed,
+				System.Windows.Media.Brushes.Orange,
 				System.Windows.Media.Brushes.DarkGreen,
 				System.Windows.Media.Brushes.DarkBlue,
 				System.Windows.Media.Brushes.DarkGray
@@ -539,6 +539,7 @@ namespace Chart2DControl.Models
 						m_printPreviewWnd = null;
 
 						PackageStore.RemovePackage(packageUri);
+						PackageStore.RemovePackage(new Uri("memorystream://data2.xps"));
 					}
 				}
 			}
@@ -557,16 +558,20 @@ namespace Chart2DControl.Models
 
 			try
 			{
-				using (MemoryStream outStream = new MemoryStream())
+				// The stream and package stay open, and the package registered, while the window
+				// shows the document; CreatePreviewWindow removes it when the window closes.
+				MemoryStream outStream = new MemoryStream();
 				{
-					using (Package package = Package.Open(outStream, FileMode.Create, FileAccess.ReadWrite))
+					Package package = Package.Open(outStream, FileMode.Create, FileAccess.ReadWrite);
 					{
 						// This URI differs from the one in CreatePreviewWindow because that
 						// package is still registered while the preview is open.
-						// PackageStore.AddPackage throws if a URI is already registered.
+						// PackageStore.AddPackage throws if a URI is already registered, so the
+						// package of an earlier change is removed first.
 						string packageUriString = "memorystream://data2.xps";
 						Uri packageUri = new Uri(packageUriString);
 						
+						PackageStore.RemovePackage(packageUri);
 						PackageStore.AddPackage(packageUri, package);
 
 						XpsDocument xpsDoc = new XpsDocument(package, CompressionOption.Maximum, packageUriString);
@@ -581,8 +586,6 @@ namespace Chart2DControl.Models
 						// Swaps the document inside the preview window that is already open,
 						// instead of opening a second modal window.
 						m_printPreviewWnd.DataContext = idps;
-
-						PackageStore.RemovePackage(packageUri);
 					}
 				}
 			}
@@ -638,9 +641,10 @@ namespace Chart2DControl.Models
 					PrintChartControl = null;
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{	
-				
+				m_errorLog.Error("Failed to print chart: " + ex.Message);
+				if (m_parentWindow != null) m_parentWindow.Cursor = System.Windows.Input.Cursors.Arrow;
 			}
 			m_printVisual = null;
 			m_isPrinting = false;
@@ -677,9 +681,9 @@ namespace Chart2DControl.Models
 					PreviewChartControl = null;
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{	
-				
+				m_errorLog.Error("Failed to update Print Preview window: " + ex.Message);
 			}
 			m_printVisual = null;
 			m_isPrinting = false;
@@ -814,8 +818,8 @@ namespace Chart2DControl.Models
 			try
 			{	
 				ChartControl.RecordCount = m_logFile.RecordCount;
-				// Needs at least one record. With an empty log this throws, the message goes only
-				// to the console, and no series are added.
+				// Needs at least one record. With an empty log this throws, the message goes to
+				// the error log, and no series are added.
 				ChartControl.DataCollection.StartTime = m_logFile.Records[0].dt;
 				ChartControl.DataCollection.EndTime = m_logFile.Records[m_logFile.RecordCount - 1].dt;
 				ChartControl.DataCollection.Initialise(m_logFile.Frequency, m_logFile.RecordCount);
@@ -825,7 +829,7 @@ namespace Chart2DControl.Models
 			}
 			catch (Exception ex)
 			{	
-				Console.WriteLine("Failed to AddChartData: " + ex.Message);
+				m_errorLog.Error("Failed to AddChartData: " + ex.Message);
 			}
 		}
 

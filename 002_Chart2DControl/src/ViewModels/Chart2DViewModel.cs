@@ -474,6 +474,13 @@ namespace Chart2DControl.ViewModels
         /// </summary>
         public void Close()
         {
+            // A capture still pending from the last refresh would run on the closed chart.
+            if (m_bitmapTimer != null)
+            {
+                m_bitmapTimer.IsEnabled = false;
+                m_bitmapTimer = null;
+            }
+
             if (m_cs != null)
             {
                 if (ParentWindow != null)
@@ -1059,6 +1066,10 @@ namespace Chart2DControl.ViewModels
                         yMinNew = cs.Ymin + (cs.Ymax - cs.Ymin) * (ChartCanvas.Height - m_startPoint.Y) / ChartCanvas.Height;
                         yMaxNew = cs.Ymin + (cs.Ymax - cs.Ymin) * (ChartCanvas.Height - m_endPoint.Y) / ChartCanvas.Height;
 
+                        // set maximum zoomed value of y axis
+                        if (yMaxNew > cs.Ymax)
+                            yMaxNew = cs.Ymax;
+
                         if (DataCollection.IsY2Axis)
                         {
                             y2MinNew = cs.Y2Min + (cs.Y2Max - cs.Y2Min) * (ChartCanvas.Height - m_startPoint.Y) / ChartCanvas.Height;
@@ -1109,7 +1120,7 @@ namespace Chart2DControl.ViewModels
                 }
 
                 // Setting this to 10 lets the wheel also zoom Y once a box zoom has happened.
-                m_yIncrement = 10;
+                if (deltaX > 5 && deltaY > 5) m_yIncrement = 10;
 
                 // The zoom count is recalculated against the new axis ranges before the redraw.
                 DataCollection.CalculateZoomCount();
@@ -1230,7 +1241,8 @@ namespace Chart2DControl.ViewModels
                 double xMin = cs.Xmax - (cs.Xmax - cs.Xmin) * dxMax / ChartCanvas.Width;
                 double yMax = cs.Ymin + (cs.Ymax - cs.Ymin) * dyMax / ChartCanvas.Height;
                 double yMin = cs.Ymax - (cs.Ymax - cs.Ymin) * dyMax / ChartCanvas.Height;
-                if (DataCollection.IsY2Axis)
+                // Y2 follows only a window that the check below accepts.
+                if (DataCollection.IsY2Axis && xMax > m_xMin && xMin < m_xMax)
                 {
                     cs.Y2Min = cs.Y2Min + (cs.Y2Max - cs.Y2Min) * dyMax / ChartCanvas.Height;
                     cs.Y2Max = cs.Y2Max - (cs.Y2Max - cs.Y2Min) * dyMax / ChartCanvas.Height;
@@ -1831,7 +1843,7 @@ namespace Chart2DControl.ViewModels
                 return;
             }
 
-            if (DataCollection.DataList.Count == 0)
+            if (DataCollection == null || DataCollection.DataList.Count == 0)
                 return;
 
             if (m_cs == null)
@@ -1847,6 +1859,8 @@ namespace Chart2DControl.ViewModels
 
                 if (HandToolVisible == Visibility.Visible && ZoomStack > 0)
                 {
+                    // A release without a move pans by nothing.
+                    m_endPoint = m_startPoint;
                     ChartCanvas.Cursor = Cursors.Hand;
                     m_isPanning = true;
                     // Hides the data line while panning.
@@ -1869,7 +1883,7 @@ namespace Chart2DControl.ViewModels
 
         public void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
-            if (DataCollection.DataList.Count == 0)
+            if (DataCollection == null || DataCollection.DataList.Count == 0)
                 return;
 
             if (m_cs == null)
