@@ -561,33 +561,29 @@ namespace Chart2DControl.Models
 				// The stream and package stay open, and the package registered, while the window
 				// shows the document; CreatePreviewWindow removes it when the window closes.
 				MemoryStream outStream = new MemoryStream();
-				{
-					Package package = Package.Open(outStream, FileMode.Create, FileAccess.ReadWrite);
-					{
-						// This URI differs from the one in CreatePreviewWindow because that
-						// package is still registered while the preview is open.
-						// PackageStore.AddPackage throws if a URI is already registered, so the
-						// package of an earlier change is removed first.
-						string packageUriString = "memorystream://data2.xps";
-						Uri packageUri = new Uri(packageUriString);
-						
-						PackageStore.RemovePackage(packageUri);
-						PackageStore.AddPackage(packageUri, package);
+				Package package = Package.Open(outStream, FileMode.Create, FileAccess.ReadWrite);
+				// This URI differs from the one in CreatePreviewWindow because that
+				// package is still registered while the preview is open.
+				// PackageStore.AddPackage throws if a URI is already registered, so the
+				// package of an earlier change is removed first.
+				string packageUriString = "memorystream://data2.xps";
+				Uri packageUri = new Uri(packageUriString);
+				
+				PackageStore.RemovePackage(packageUri);
+				PackageStore.AddPackage(packageUri, package);
 
-						XpsDocument xpsDoc = new XpsDocument(package, CompressionOption.Maximum, packageUriString);
-						XpsDocumentWriter xdw = XpsDocument.CreateXpsDocumentWriter(xpsDoc);
+				XpsDocument xpsDoc = new XpsDocument(package, CompressionOption.Maximum, packageUriString);
+				XpsDocumentWriter xdw = XpsDocument.CreateXpsDocumentWriter(xpsDoc);
 
-						xdw.Write(previewVisual, m_printDialog.PrintTicket);
-						FixedDocumentSequence fds = xpsDoc.GetFixedDocumentSequence();
-						xpsDoc.Close();
+				xdw.Write(previewVisual, m_printDialog.PrintTicket);
+				FixedDocumentSequence fds = xpsDoc.GetFixedDocumentSequence();
+				xpsDoc.Close();
 
-						System.Windows.Documents.IDocumentPaginatorSource idps = fds;
+				System.Windows.Documents.IDocumentPaginatorSource idps = fds;
 
-						// Swaps the document inside the preview window that is already open,
-						// instead of opening a second modal window.
-						m_printPreviewWnd.DataContext = idps;
-					}
-				}
+				// Swaps the document inside the preview window that is already open,
+				// instead of opening a second modal window.
+				m_printPreviewWnd.DataContext = idps;
 			}
 			catch (Exception e)
 			{	
